@@ -1,0 +1,1 @@
+rem Stand-in for Start-Golosom.cmd of the release.
